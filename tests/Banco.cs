@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>A fresh install in its own working folder, started on the example's scene, with a fresh
+/// glo state; what the program prints is kept in Log.</summary>
+class Banco
+{
+    public readonly string Cartella = Directory.CreateTempSubdirectory("mediacentro").FullName;
+    public readonly StringWriter Log = new StringWriter();
+    public readonly MainMenu Menu;
+
+    /// <param name="prima">Run before the start, in the new working folder (PlayerPrefs, files).</param>
+    public Banco(float secondi = 3, Action<string> prima = null)
+    {
+        Directory.SetCurrentDirectory(Cartella);
+        Console.SetOut(Log);
+        Scena.Azzera();
+        glo.NAVIGATOR.Clear();
+        glo.MAT.Clear();
+        glo.LICENZE.Clear();
+        glo.minuti = 15;
+        glo.pausa = glo.isAttivo = glo.isReady = glo.isDemo = false;
+        glo.mac = glo.STRINGA_DA_SALVARE = glo.STRINGA_PER_LA_RICERCA = string.Empty;
+        glo.mail = "fake@email.com";
+        if (prima != null) prima(Cartella);
+        PlayerPrefs.Save();
+        Menu = Avvio.CostruisciScena(Cartella);
+        Attendi(secondi);
+    }
+
+    public void Attendi(float secondi)
+    {
+        for (int i = 0; i < secondi / Avvio.FRAME; i++) Scena.Frame(Avvio.FRAME);
+    }
+
+    /// <summary>Each key pressed for one frame, in turn.</summary>
+    public void Premi(params KeyCode[] tasti)
+    {
+        foreach (KeyCode t in tasti)
+        {
+            Input.Premi(t);
+            Scena.Frame(Avvio.FRAME);
+        }
+    }
+
+    public void Scrivi(string testo)
+    {
+        Assert.True(TouchScreenKeyboard.Scrivi(testo), "no keyboard is open");
+        Scena.Frame(Avvio.FRAME);
+    }
+
+    /// <summary>Selects the main menu's item at this place and opens it.</summary>
+    public void Apri(int voce)
+    {
+        for (int i = 0; i < voce; i++) Premi(KeyCode.RightArrow);
+        Premi(KeyCode.Return);
+        Attendi(0.2f);
+    }
+
+    public string Schermo { get { return Avvio.Schermo(); } }
+
+    /// <summary>The items of the page, in the carousel's order (the hourglass and the items that
+    /// are not in the carousel left out).</summary>
+    public string[] Voci
+    {
+        get
+        {
+            return Scena.Oggetti.Select(o => o.GetComponent<Modulo>()).Where(m => m != null && m.transform.position.y > 0)
+                .OrderBy(m => m.transform.position.x).Select(m => m.LABEL).ToArray();
+        }
+    }
+}
