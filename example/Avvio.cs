@@ -104,7 +104,8 @@ public static class Avvio
         schermo.transform.parent = sfondo.transform;
         sfondo.AddComponent<ruota_orizzontale>();
         sfondo.AddComponent<video>().frames = new Texture[] { new Texture(), new Texture() };
-        sfondo.AddComponent<SpriteSheet>();
+        SpriteSheet tessere = sfondo.AddComponent<SpriteSheet>();
+        tessere._uvTieX = tessere._uvTieY = 2;
 
         GameObject principale = new GameObject("MainMenu");
         principale.AddComponent<AudioSource>();

@@ -731,7 +731,7 @@ public class MainMenu : MonoBehaviour {
             selezione = selezione_menu;
             CreaMenu();
         }
-        if (currentNav.TIPO == Modulo.TIPO.LOADING)
+        if (currentNav.TIPO == Modulo.TIPO.LISTA)
         {
             pulisci();
             selezione = 0;

@@ -33,8 +33,8 @@ public class Modulo : MonoBehaviour {
             }
             TimeSpan difference = DateTime.Now - data;
             if(Math.Abs(difference.Days) > 0){
-                if(new DirectoryInfo("mnt/sdcard/quadetracache").Exists){
-                    new DirectoryInfo("mnt/sdcard/quadetracache").Delete(true);
+                if(new DirectoryInfo("/mnt/sdcard/quadetracache").Exists){
+                    new DirectoryInfo("/mnt/sdcard/quadetracache").Delete(true);
                 }
             }
             PlayerPrefs.SetString("cache",DateTime.Now.ToString());
@@ -64,8 +64,8 @@ public class Modulo : MonoBehaviour {
                 WWW www = new WWW(url_icona);        
                 yield return www;
                 if(www.error == null || www.error =="" ){
-                    if(!new DirectoryInfo("mnt/sdcard/quadetracache/").Exists){
-                        new DirectoryInfo("mnt/sdcard/quadetracache/").Create();
+                    if(!new DirectoryInfo("/mnt/sdcard/quadetracache/").Exists){
+                        new DirectoryInfo("/mnt/sdcard/quadetracache/").Create();
                     }
                     File.WriteAllBytes(nomefile,www.bytes);
                     StartCoroutine(getCache("file://"+nomefile));

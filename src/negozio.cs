@@ -58,6 +58,7 @@ public class negozio : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, OuyaSDK.IMe
     public void OuyaOnResume()
     {
         Debug.Log(System.Reflection.MethodBase.GetCurrentMethod().ToString());
+        onResume();
     }
 
     // IFetchGamerUUIDListener

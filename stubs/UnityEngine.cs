@@ -147,12 +147,14 @@ namespace UnityEngine
         internal int frame;
         internal bool finita;
 
+        /// <summary>Never in the frame that yielded.</summary>
         internal bool Pronta()
         {
+            if (Time.frameCount <= frame) return false;
             if (attesa is WaitForSeconds) return Time.time >= finoA;
             if (attesa is WWW) return ((WWW)attesa).isDone;
             if (attesa is Coroutine) return ((Coroutine)attesa).finita;
-            return Time.frameCount > frame;
+            return true;
         }
 
         internal void Passo()
