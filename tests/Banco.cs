@@ -54,12 +54,20 @@ class Banco
         Scena.Frame(Avvio.FRAME);
     }
 
-    /// <summary>Selects the main menu's item at this place and opens it.</summary>
-    public void Apri(int voce)
+    /// <summary>Moves the carousel to the page's item with this label and opens it.</summary>
+    public void Scegli(string etichetta)
     {
-        for (int i = 0; i < voce; i++) Premi(KeyCode.RightArrow);
+        int voce = Array.IndexOf(Voci, etichetta);
+        Assert.True(voce >= 0, etichetta + " is not on the page: " + Schermo);
+        while (Menu.selezione < voce) Premi(KeyCode.RightArrow);
+        while (Menu.selezione > voce) Premi(KeyCode.LeftArrow);
         Premi(KeyCode.Return);
         Attendi(0.2f);
+    }
+
+    public Modulo Voce(string etichetta)
+    {
+        return Scena.Oggetti.Select(o => o.GetComponent<Modulo>()).First(m => m != null && m.LABEL == etichetta && m.transform.position.y > 0);
     }
 
     public string Schermo { get { return Avvio.Schermo(); } }
