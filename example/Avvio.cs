@@ -50,11 +50,13 @@ public static class Avvio
     static int Esegui(string comando)
     {
         KeyCode tasto;
+        float secondi;
         if (comando.StartsWith("type "))
         {
             if (!TouchScreenKeyboard.Scrivi(comando.Substring(5))) Console.WriteLine("no keyboard is open");
         }
-        else if (comando.StartsWith("wait ")) return (int)(float.Parse(comando.Substring(5), CultureInfo.InvariantCulture) / FRAME);
+        else if (comando.StartsWith("wait ") && float.TryParse(comando.Substring(5), NumberStyles.Float, CultureInfo.InvariantCulture, out secondi))
+            return (int)(secondi / FRAME);
         else if (comando == "show") Console.WriteLine(Schermo());
         else if (Enum.TryParse(comando, out tasto) && char.IsLetter(comando[0])) Input.Premi(tasto);
         else if (comando != string.Empty) Console.WriteLine("unknown command: " + comando);
