@@ -79,9 +79,9 @@ namespace UnityEngine
         /// (MainMenu.Start), was not given by the device and counts as used up.</summary>
         int Minuti()
         {
-            int minuti = PlayerPrefs.GetInt("minuti", 15);
-            if (minuti > 30) minuti = 0;
+            int salvati = PlayerPrefs.GetInt("minuti", 15), minuti = salvati > 30 ? 0 : salvati;
             for (; Time.time - minutiContati >= 60; minutiContati += 60) minuti = Math.Max(0, minuti - 1);
+            if (minuti == salvati) return minuti;
             PlayerPrefs.SetInt("minuti", minuti);
             PlayerPrefs.Save();
             return minuti;

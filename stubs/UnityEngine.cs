@@ -25,10 +25,7 @@ namespace UnityEngine
         {
             if (originale == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject go = originale as GameObject;
-            if (go == null) return (Object)originale.MemberwiseClone();
-            GameObject copia = go.Copia(null);
-            Scena.Sveglia(copia);
-            return copia;
+            return go == null ? (Object)originale.MemberwiseClone() : Instantiate(go, go.transform.position, go.transform.rotation);
         }
 
         public static Object Instantiate(Object originale, Vector3 posizione, Quaternion rotazione)
@@ -284,13 +281,14 @@ namespace UnityEngine
     {
         static Dictionary<string, string> valori;
 
+        static string Percorso { get { return Path.Combine(Directory.GetCurrentDirectory(), "PlayerPrefs.json"); } }
+
         static Dictionary<string, string> Valori
         {
             get
             {
-                string file = Path.Combine(Directory.GetCurrentDirectory(), "PlayerPrefs.json");
                 if (valori == null)
-                    valori = File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)) : new Dictionary<string, string>();
+                    valori = File.Exists(Percorso) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Percorso)) : new Dictionary<string, string>();
                 return valori;
             }
         }
@@ -308,7 +306,7 @@ namespace UnityEngine
         }
         public static void SetString(string chiave, string valore) { Valori[chiave] = valore; }
         public static void SetInt(string chiave, int valore) { Valori[chiave] = valore.ToString(); }
-        public static void Save() { File.WriteAllText(Path.Combine(Directory.GetCurrentDirectory(), "PlayerPrefs.json"), JsonSerializer.Serialize(Valori)); }
+        public static void Save() { File.WriteAllText(Percorso, JsonSerializer.Serialize(Valori)); }
         internal static void Azzera() { valori = null; }
     }
 

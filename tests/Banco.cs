@@ -67,7 +67,7 @@ class Banco
 
     public Modulo Voce(string etichetta)
     {
-        return Scena.Oggetti.Select(o => o.GetComponent<Modulo>()).First(m => m != null && m.LABEL == etichetta && m.transform.position.y > 0);
+        return Moduli.First(m => m.LABEL == etichetta);
     }
 
     public string Schermo { get { return Avvio.Schermo(); } }
@@ -78,8 +78,13 @@ class Banco
     {
         get
         {
-            return Scena.Oggetti.Select(o => o.GetComponent<Modulo>()).Where(m => m != null && m.transform.position.y > 0)
-                .OrderBy(m => m.transform.position.x).Select(m => m.LABEL).ToArray();
+            return Moduli.OrderBy(m => m.transform.position.x).Select(m => m.LABEL).ToArray();
         }
+    }
+
+    /// <summary>The page's items: those the carousel has moved up from where they were made.</summary>
+    System.Collections.Generic.IEnumerable<Modulo> Moduli
+    {
+        get { return Scena.Oggetti.Select(o => o.GetComponent<Modulo>()).Where(m => m != null && m.transform.position.y > 0); }
     }
 }
