@@ -788,7 +788,7 @@ public class MainMenu : MonoBehaviour {
             {
                 glo.NAVIGATOR.RemoveAt(glo.NAVIGATOR.Count - 1);
                 // lancio il player di unity perchè mythtv ha problemi con l'mp3 ed è sia più veloce che affidabile
-                GetComponent<mp3play>().StartMp3("file://" + currentNav.URL);
+                GetComponent<mp3play>().StartMp3(currentNav.URL.Contains("http://") ? currentNav.URL : "file://" + currentNav.URL);
             }
             else
             {

@@ -142,6 +142,20 @@ public class Lavori
         b.Attendi(1.5f);
         Assert.DoesNotContain("text:", b.Schermo);
         Assert.DoesNotContain("\nSTOP\n", b.Schermo);
+
+        // a feed's item plays from its http:// address
+        using (Servitore audio = new Servitore(("/brano.mp3", "x")))
+        using (Servitore s = new Servitore(("/feed", "<rss><channel><item><title>Brano</title><link>" + audio.Url + "brano.mp3</link></item></channel></rss>")))
+        {
+            b = new Banco(prima: Liste("LISTA_SORGENTI_MUSICA", "Radio#:#x#:#" + s.Url + "feed#:#lista#;#"));
+            b.Scegli("Musica");
+            b.Scegli("Radio");
+            b.Scegli("Brano");
+            b.Attendi(1.5f);
+            Assert.Equal(new[] { "/brano.mp3" }, audio.Richieste);
+            Assert.Contains("\ntext: 00:01\n", b.Schermo);
+            Assert.Contains("\nSTOP\n", b.Schermo);
+        }
     }
 
     [Fact]
