@@ -8,8 +8,9 @@ internal static class MOCORE
     {
         AndroidJNI.AttachCurrentThread();
         AndroidJNI.PushLocalFrame(0);
-        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+        using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJNI.PopLocalFrame(IntPtr.Zero);
     }
     public static void PLAY(string url)
     {

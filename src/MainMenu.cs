@@ -1214,6 +1214,7 @@ public class MainMenu : MonoBehaviour {
             if (VISTA_CORRENTE == VISTE.NESSUNA)
             {
                 selezionato();
+                return;
             }
             if (VISTA_CORRENTE == VISTE.BUY)
             {
@@ -1417,6 +1418,7 @@ public class MainMenu : MonoBehaviour {
                 // type, in that order.
                 string rig = rigo.Replace("#:#", "|");
                 string[] valori = rig.Split('|');
+                if (valori.Length < 4) continue;
 
                 GameObject go = (GameObject)Instantiate(Resources.Load("tv"));
                 Modulo md = go.GetComponent<Modulo>();
@@ -1504,15 +1506,15 @@ public class MainMenu : MonoBehaviour {
                                 }
                                 break;
                             case "link":
-                                // Expects the link's attributes in order: rel="alternate" first,
-                                // with href as the third attribute.
+                                // Expects rel="alternate" as the link's first attribute; the
+                                // address is its href.
                                 if (reader.AttributeCount > 0 && reader.GetAttribute(0) == "alternate")
                                 {
-                                    md.URL = reader.GetAttribute(2);
+                                    md.URL = reader.GetAttribute("href");
                                 }
                                 break;
                             case "description":
-                                md.ICONA = reader.ReadInnerXml();
+                                md.ICONA = reader.ReadString();
 
                                 if (md.ICONA.Contains("http://") && md.ICONA.Length < 256)
                                 {
@@ -1521,7 +1523,7 @@ public class MainMenu : MonoBehaviour {
 
                                     md.ICONA = md.ICONA.Replace("\"", string.Empty);
 
-                                    md.ICONA = md.ICONA.Substring(0, md.ICONA.IndexOf(">"));
+                                    md.ICONA = md.ICONA.Contains(">") ? md.ICONA.Substring(0, md.ICONA.IndexOf(">")) : "trovami";
                                 }
                                 else {
                                     md.ICONA = "trovami";

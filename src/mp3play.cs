@@ -4,6 +4,7 @@ public class mp3play : MonoBehaviour {
     public TextMesh testo;
     AudioSource AS;
     AudioClip ac;
+    WWW www;
     float targetVolume;
     public bool isPlay;
     void Awake(){
@@ -17,7 +18,7 @@ public class mp3play : MonoBehaviour {
             AS.Stop();
         }
         GetComponent<AudioReverbFilter>().enabled = false;
-        WWW www = new WWW( url );        
+        www = new WWW( url );        
         ac = new AudioClip();
         if(www.error != null && www.error != ""){
             testo.text = "Errore :" + www.error;
@@ -40,7 +41,7 @@ public class mp3play : MonoBehaviour {
         }
         if(AS.volume==0)
             AS.Pause();
-        if(AS.volume==-1)
+        if(AS.volume==0 && targetVolume==-1)
             AS.Stop();
         isPlay = AS.isPlaying;
         if(ac == null){
@@ -51,9 +52,9 @@ public class mp3play : MonoBehaviour {
             System.TimeSpan span = System.TimeSpan.FromSeconds(AS.time);			
 		    testo.text =  string.Format("{1:D2}:{2:D2}",span.Hours,span.Minutes,span.Seconds,span.Milliseconds);			
         }else{
-            testo.text = "";
+            testo.text = string.IsNullOrEmpty(www.error) ? "" : "Errore :" + www.error;
         }		
-        if(ac.isReadyToPlay){
+        if(ac.isReadyToPlay && targetVolume > 0){
             if(!AS.isPlaying){
                 AS.Play();
             }

@@ -17,10 +17,12 @@ namespace UnityEngine
     {
         public static int AttachCurrentThread() { return 0; }
         public static int PushLocalFrame(int capacita) { return 0; }
+        public static IntPtr PopLocalFrame(IntPtr risultato) { return risultato; }
     }
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
+        public void Dispose() { }
         public void Call(string metodo, params object[] argomenti) { Chiama(metodo, argomenti); }
         public T Call<T>(string metodo, params object[] argomenti) { return (T)Chiama(metodo, argomenti); }
 

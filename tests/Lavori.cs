@@ -194,6 +194,7 @@ public class Lavori
     {
         Banco b = new Banco();
         b.Scegli("Info");
+        Assert.DoesNotContain("Exception", b.Log.ToString());
         Assert.Contains("\nVERSIONE: 1.0.1\n", b.Schermo);
         Assert.Contains("\nMAC/USER ID: " + glo.mac + "\n", b.Schermo);
         Assert.Contains("[Acquista (BUY)]", b.Schermo);

@@ -43,24 +43,27 @@ public class Regole
                 + "<item><title>Uno</title><link>http://127.0.0.1:9/1.mp4</link><media:thumbnail url=\"http://127.0.0.1:9/1.jpg\"/></item>"
                 + "<item><title>Due</title><link>http://127.0.0.1:9/2.mp4</link><description><![CDATA[<img src=\"http://127.0.0.1:9/2.jpg\">]]></description>\n</item>"
                 + "<item><title>Tre</title><link>http://127.0.0.1:9/3.mp4</link><description>solo testo</description>\n</item>"
-                + "<item><title>Quattro</title></item></channel></rss>");
+                + "<item><title>Quattro</title></item>"
+                + "<item><title>Cinque</title><link>http://127.0.0.1:9/5.mp4</link><description>vedi http://127.0.0.1:9/</description></item></channel></rss>");
             File.WriteAllText(Path.Combine(c, "atom.xml"), "<?xml version=\"1.0\"?><feed xmlns=\"http://www.w3.org/2005/Atom\" xmlns:media=\"http://search.yahoo.com/mrss/\">"
                 + "<entry><title>Cinque</title><link rel=\"alternate\" type=\"text/html\" href=\"http://127.0.0.1:9/5.mp4\"/>"
-                + "<media:group><media:thumbnail url=\"http://127.0.0.1:9/5.jpg\"/></media:group></entry></feed>");
+                + "<media:group><media:thumbnail url=\"http://127.0.0.1:9/5.jpg\"/></media:group></entry>"
+                + "<entry><title>Sei</title><link rel=\"alternate\" href=\"http://127.0.0.1:9/6.mp4\"/><media:group></media:group></entry></feed>");
             Lavori.Liste("LISTA_SORGENTI_FILM", "RSS#:#i#:#file://" + Path.Combine(c, "rss.xml") + "#:#lista#;#Atom#:#i#:#file://" + Path.Combine(c, "atom.xml") + "#:#lista#;#")(c);
         });
         b.Scegli("Film");
         b.Scegli("RSS");
         b.Attendi(0.2f);
-        Assert.Equal(new[] { "Uno", "Due", "Tre", "Quattro" }, b.Voci);
+        Assert.Equal(new[] { "Uno", "Due", "Tre", "Quattro", "Cinque" }, b.Voci);
         Assert.Equal(new[] { "http://127.0.0.1:9/1.mp4", "http://127.0.0.1:9/2.mp4", "http://127.0.0.1:9/3.mp4" }, b.Voci.Take(3).Select(v => b.Voce(v).URL));
-        Assert.Equal(new[] { "http://127.0.0.1:9/1.jpg", "http://127.0.0.1:9/2.jpg", "trovami", "trovami" }, b.Voci.Select(v => b.Voce(v).ICONA));
+        Assert.Equal(new[] { "http://127.0.0.1:9/1.jpg", "http://127.0.0.1:9/2.jpg", "trovami", "trovami", "trovami" }, b.Voci.Select(v => b.Voce(v).ICONA));
         Assert.All(b.Voci, v => Assert.Equal(Modulo.TIPO.LANCIA, b.Voce(v)._tipo));
         b.Premi(KeyCode.Backspace);
         b.Scegli("Atom");
         b.Attendi(0.2f);
         Modulo cinque = b.Voce("Cinque");
         Assert.Equal(new[] { "http://127.0.0.1:9/5.mp4", "http://127.0.0.1:9/5.jpg" }, new[] { cinque.URL, cinque.ICONA });
+        Assert.Equal("http://127.0.0.1:9/6.mp4", b.Voce("Sei").URL);
     }
 
     [Fact]
