@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static UnityEngine.KeyCode;
 
-/// <summary>One short test a job of the program (../shared/PLAN.md, "Jobs").</summary>
+/// <summary>One short test for each thing the program does.</summary>
 public class Lavori
 {
     static readonly string CACHE = "/mnt/sdcard/quadetracache";
