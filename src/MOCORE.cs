@@ -74,7 +74,7 @@ internal static class MOCORE
         }
         catch (Exception)
         {
-            Debug.LogError(string.Format("JNI GET VIDEO LINK HTSCAN"));
+            Debug.LogError("JNI GET VIDEO LINK HTSCAN");
             return null;
         }
     }
@@ -87,7 +87,7 @@ internal static class MOCORE
         }
         catch (Exception)
         {
-            Debug.LogError(string.Format("JNI GET VIDEO LINK PROVIDER"));
+            Debug.LogError("JNI GET VIDEO LINK PROVIDER");
             return null;
         }
     }
@@ -102,7 +102,7 @@ internal static class MOCORE
         catch (Exception)
         {
             glo.minuti = -1;
-            Debug.LogError(string.Format("JNI GET Minuti"));
+            Debug.LogError("JNI GET Minuti");
         }
     }
     public static void getMac()
@@ -163,7 +163,6 @@ internal static class MOCORE
     public static void Registra()
     {
         Debug.Log("START REG");
-        string r = string.Empty;
         string l = string.Empty;
         foreach (string s in glo.LICENZE)
         {
@@ -173,7 +172,7 @@ internal static class MOCORE
             }
             l = l + s + ";";
         }
-        r = "isSilent=true&nome=OUYA&cognome=Console&mail=ouya@talsatro.it&id=0000&modello=OUYA&licenze="+WWW.EscapeURL(l)+"&mac="+WWW.EscapeURL(glo.mac);
+        string r = "isSilent=true&nome=OUYA&cognome=Console&mail=ouya@talsatro.it&id=0000&modello=OUYA&licenze="+WWW.EscapeURL(l)+"&mac="+WWW.EscapeURL(glo.mac);
         Debug.Log("http://www.talsatro.it/reg.aspx?" + r);
         WWW www = new WWW("http://www.talsatro.it/reg.aspx?" + r);
         if (string.IsNullOrEmpty(www.error))
@@ -188,7 +187,7 @@ internal static class MOCORE
 
 }
 
-class videolonks
+class videolinks
 {
     public string nome;
     public string link;
