@@ -1335,7 +1335,6 @@ public class MainMenu : MonoBehaviour {
         titolo = string.Empty;
         icona = string.Empty;
         url = string.Empty;
-        dati = string.Empty;
         // Focus goes back to the first form entry for the next addition.
         selezione_gui = 0;
     }
@@ -1422,11 +1421,11 @@ public class MainMenu : MonoBehaviour {
 
                 GameObject go = (GameObject)Instantiate(Resources.Load("tv"));
                 Modulo md = go.GetComponent<Modulo>();
-                md.name = valori[0].ToString();
+                md.name = valori[0];
                 md.LABEL = md.name;
-                md.ICONA = valori[1].ToString();
-                md.URL = valori[2].ToString();
-                md._tipo = getTipo(valori[3].ToString());
+                md.ICONA = valori[1];
+                md.URL = valori[2];
+                md._tipo = getTipo(valori[3]);
                 MENU.Add(go);
             }
             catch

@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using System.Net.Sockets;
-using System.Text;
 using System.IO;
 using UnityEngine;
 

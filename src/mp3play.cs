@@ -19,7 +19,6 @@ public class mp3play : MonoBehaviour {
         }
         GetComponent<AudioReverbFilter>().enabled = false;
         www = new WWW( url );        
-        ac = new AudioClip();
         if(www.error != null && www.error != ""){
             testo.text = "Errore :" + www.error;
         }
@@ -50,7 +49,7 @@ public class mp3play : MonoBehaviour {
         }
         if(AS.isPlaying){
             System.TimeSpan span = System.TimeSpan.FromSeconds(AS.time);			
-		    testo.text =  string.Format("{1:D2}:{2:D2}",span.Hours,span.Minutes,span.Seconds,span.Milliseconds);			
+		    testo.text =  string.Format("{0:D2}:{1:D2}",span.Minutes,span.Seconds);			
         }else{
             testo.text = string.IsNullOrEmpty(www.error) ? "" : "Errore :" + www.error;
         }		

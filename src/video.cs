@@ -3,7 +3,6 @@ public class video : MonoBehaviour {
 	public Texture[] frames;
 	
 	void Update () {
-		Texture orig = transform.FindChild("schermo").GetComponent<Renderer>().material.mainTexture;
 		int index = (int)(Time.time * 10) % frames.Length;
 		this.GetComponent<Renderer>().material.mainTexture = frames[index];		
 	}	
