@@ -343,10 +343,10 @@ public class MainMenu : MonoBehaviour {
             VISTA_CORRENTE = VISTE.NESSUNA;
         }
         GUI.SetNextControlName("salva");
-        // Back runs even when AggiungAllaSorgente returns early on an empty field.
+        // Back runs even when AggiungiAllaSorgente returns early on an empty field.
         if (GUILayout.Button("SALVA"))
         {
-            AggiungAllaSorgente();
+            AggiungiAllaSorgente();
             Back();
 
         }
@@ -869,7 +869,7 @@ public class MainMenu : MonoBehaviour {
                 url = righe[i + 4];
                 modulo = righe[i + 5];
                 glo.STRINGA_DA_SALVARE = righe[i + 1];
-                AggiungAllaSorgente();
+                AggiungiAllaSorgente();
             }
         }
     }
@@ -1247,7 +1247,7 @@ public class MainMenu : MonoBehaviour {
                 }
                 if (lista[selezione_gui].ToString() == "salva")
                 {
-                    AggiungAllaSorgente();
+                    AggiungiAllaSorgente();
                     Back();
                 }
                 if (lista[selezione_gui].ToString() == "annulla")
@@ -1309,7 +1309,7 @@ public class MainMenu : MonoBehaviour {
         }
     }
 
-    private void AggiungAllaSorgente()
+    private void AggiungiAllaSorgente()
     {
         if (titolo == string.Empty)
         {
