@@ -25,7 +25,7 @@ namespace UnityEngine
         {
             if (originale == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject go = originale as GameObject;
-            return go == null ? (Object)originale.MemberwiseClone() : Instantiate(go, go.transform.position, go.transform.rotation);
+            return go == null ? originale.Clona() : Instantiate(go, go.transform.position, go.transform.rotation);
         }
 
         public static Object Instantiate(Object originale, Vector3 posizione, Quaternion rotazione)
